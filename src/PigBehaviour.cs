@@ -147,10 +147,10 @@ public class PigBehaviour : MonoBehaviour {
 			movingDown = true;
 		}
 		else if(v.x == 1) {
-			movingLeft = true;
+			movingRight = true;
 		}
 		else if(v.x == -1) {
-			movingRight = true;
+			movingLeft = true;
 		}
 	}
 	void RotatePig(Vector3 v) {
