@@ -31,13 +31,13 @@ public class GameTests {
 	}
 
 	/// <summary>
-	/// Player 0 walks from their spawn onto the gong, two tiles right of the next, the others pressed along
-	/// with the first two steps.
+	/// A player walks from their spawn onto the gong, three tiles away, the others pressed along with the
+	/// first two steps.
 	/// </summary>
-	static void StrikeTheGong(params string[] alongside) {
-		Press(alongside.Append("keyboardRight0").ToArray());
-		Press(alongside.Append("keyboardRight0").ToArray());
-		Input.PressButton("keyboardRight0");
+	static void StrikeTheGong(string step, params string[] alongside) {
+		Press(alongside.Append(step).ToArray());
+		Press(alongside.Append(step).ToArray());
+		Input.PressButton(step);
 		Engine.Run(0.2f);
 	}
 
@@ -128,7 +128,7 @@ public class GameTests {
 	public void SteppingOnTheGongStrikesItAndItsWaveSpreadsThenEnds() {
 		Material grass = GameObject.FindGameObjectWithTag("Grass").GetComponentInChildren<Renderer>().material;
 		GongTile gong = Tagged<GongTile>("Gong");
-		StrikeTheGong();
+		StrikeTheGong("keyboardRight0");
 		Assert.True(players[0].Model.activeSelf);
 		Assert.True(gong.GetComponent<AudioSource>().isPlaying);
 		Assert.True(gong.waveCollider.gameObject.activeSelf);
@@ -143,7 +143,7 @@ public class GameTests {
 
 	[Fact]
 	public void AWaveKillsAnotherPlayerWhoComesBackHiddenAtTheirSpawn() {
-		StrikeTheGong("keyboardLeft1");
+		StrikeTheGong("keyboardRight0", "keyboardLeft1");
 		Assert.True(players[1].isDead);
 		Assert.True(players[1].Model.activeSelf);
 		Assert.Equal(new[] { 1, 0 }, manager.scores);
@@ -156,12 +156,12 @@ public class GameTests {
 	[Fact]
 	public void AGongRefusesAStrikeWhileItsWaveRunsAndTheWaveSparesTheStriker() {
 		GongTile gong = Tagged<GongTile>("Gong");
-		StrikeTheGong();
-		Assert.False(gong.TriggerWave(1));
-		Assert.Equal(0, gong.startedByPlayer);
+		StrikeTheGong("keyboardLeft1");
+		Assert.False(gong.TriggerWave(0));
+		Assert.Equal(1, gong.startedByPlayer);
 		Engine.Run(1f);
-		Assert.False(players[0].isDead);
-		Assert.True(gong.TriggerWave(1));
+		Assert.False(players[1].isDead);
+		Assert.True(gong.TriggerWave(0));
 	}
 
 	[Fact]

@@ -29,9 +29,6 @@ namespace UnityEngine
 				Engine.objects.Remove(gameObject);
 				foreach (Component part in gameObject.components)
 					part.destroyed = true;
-				gameObject.transform.parent = null;
-				foreach (Transform child in gameObject.transform.children.ToList())
-					Destroy(child.gameObject);
 			}
 		}
 
@@ -51,9 +48,6 @@ namespace UnityEngine
 			copy.SetActive(true);
 			copy.transform.position = position;
 			copy.transform.rotation = rotation;
-			foreach (Component component in copies.Values.OfType<Component>())
-				if (component.gameObject.activeInHierarchy)
-					Engine.Send(component, "Awake");
 			return copy;
 		}
 
@@ -68,8 +62,6 @@ namespace UnityEngine
 			foreach (Component component in original.components.Where(c => !(c is Transform)))
 			{
 				var clone = (Component)component.MemberwiseClone();
-				if (clone is MonoBehaviour behaviour)
-					behaviour.started = false;
 				copy.components.Add(clone);
 				copies[component] = clone;
 			}
