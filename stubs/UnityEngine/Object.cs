@@ -148,32 +148,20 @@ namespace UnityEngine
 	}
 
 	/// <summary>
-	/// Positions are world positions; moving a transform moves its children with it.
+	/// Positions are world positions, each set on its own: a child does not follow its parent.
 	/// </summary>
 	public class Transform : Component
 	{
-		Vector3 worldPosition;
+		public Vector3 position;
+		public Quaternion rotation = Quaternion.identity;
 		Transform parentTransform;
 		internal readonly List<Transform> children = new List<Transform>();
-		public Quaternion rotation = Quaternion.identity;
-
-		public Vector3 position
-		{
-			get => worldPosition;
-			set
-			{
-				foreach (Transform child in children)
-					child.position += value - worldPosition;
-				worldPosition = value;
-			}
-		}
 
 		public Transform parent
 		{
 			get => parentTransform;
 			set
 			{
-				parentTransform?.children.Remove(this);
 				parentTransform = value;
 				value?.children.Add(this);
 			}
