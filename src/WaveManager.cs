@@ -66,6 +66,7 @@ public class WaveManager : MonoBehaviour
     {
         foreach (var rend in renderers)
         {
+            if (rend == null) continue;  // destroyed since Awake
             rend.material.SetFloat("_WaveStrength" + i, 0);
         }
     }
@@ -106,6 +107,7 @@ public class WaveManager : MonoBehaviour
 
         foreach (var rend in renderers)
         {
+            if (rend == null) continue;  // destroyed since Awake
             rend.material.SetFloat("_WaveStrength" + runtimeConfig.Id, waveStrength);
             rend.material.SetFloat("_WaveSize" + runtimeConfig.Id, waveSize);
             rend.material.SetVector("_WaveCenter" + runtimeConfig.Id, wave.Position);

@@ -224,6 +224,7 @@ public class GameTests {
 		Assert.Same(wave, started);
 		Assert.Equal(config.MinDistance, wave.CurrentDistance);
 		Assert.True(Tagged<AudioSource>("SceneManager").isPlaying);
+		Object.Destroy(GameObject.FindGameObjectWithTag("Grass").GetComponentInChildren<Renderer>());
 		Engine.Run(1.5f);
 		Assert.True(wave.IsDone);
 	}

@@ -60,10 +60,11 @@ namespace UnityEngine
 
 		/// <summary>
 		/// Setting either replaces the array, so a copied renderer never shares a change with its original.
+		/// As in Unity, a destroyed renderer throws when its material is read.
 		/// </summary>
 		public Material material
 		{
-			get => shared[0];
+			get => destroyed ? throw new UnityException("The Renderer has been destroyed.") : shared[0];
 			set
 			{
 				shared = (Material[])shared.Clone();
