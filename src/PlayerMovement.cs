@@ -63,9 +63,9 @@ public class PlayerMovement : MonoBehaviour {
 		sceneManager = GameObject.FindGameObjectWithTag("SceneManager");
 
 		rb = GetComponent<Rigidbody> ();
-		Animator distAnim = GetComponentInChildren<Animator> ();
-		if (distAnim != null) {
-			distAnim.SetBool ("Disap", true);
+		Animator animator = GetComponentInChildren<Animator> ();
+		if (animator != null) {
+			animator.SetBool ("Disap", true);
 		}
 		audioSource = GetComponent<AudioSource> ();
 		StartCoroutine(StopSmoking());
@@ -76,9 +76,9 @@ public class PlayerMovement : MonoBehaviour {
 		smoke.Play();
 		audioSource.clip = smokeClip;
 		audioSource.Play();
-		Animator distAnim = GetComponentInChildren<Animator> ();
-		if (distAnim != null) {
-			distAnim.SetBool ("Disap", false);
+		Animator animator = GetComponentInChildren<Animator> ();
+		if (animator != null) {
+			animator.SetBool ("Disap", false);
 		}
 		
 		Model.SetActive(false);
@@ -128,13 +128,13 @@ public class PlayerMovement : MonoBehaviour {
 		isDead = false;
 		Model.SetActive(false);
 		
-		Animator distAnim = GetComponentInChildren<Animator> ();
+		Animator animator = GetComponentInChildren<Animator> ();
 		smoke.Play();
 		audioSource.clip = smokeClip;
 		audioSource.Play();
-		if (distAnim != null) {
-			distAnim.SetBool("Dead", false);
-			distAnim.SetBool("Fall", false);
+		if (animator != null) {
+			animator.SetBool("Dead", false);
+			animator.SetBool("Fall", false);
 		}
 	}
 	
@@ -204,9 +204,9 @@ public class PlayerMovement : MonoBehaviour {
 
 	IEnumerator StopRunning() {
 		yield return new WaitForSeconds(0.5f);
-		Animator distAnim = GetComponentInChildren<Animator> ();
-		if (distAnim != null) {
-			distAnim.SetBool("Run", false);	
+		Animator animator = GetComponentInChildren<Animator> ();
+		if (animator != null) {
+			animator.SetBool("Run", false);	
 		}
 	}
 	void UsePower()
@@ -244,9 +244,9 @@ public class PlayerMovement : MonoBehaviour {
 				RotateChar(moveUp);
 				movingUp = true;
 				
-				Animator distAnim = GetComponentInChildren<Animator> ();
-				if (distAnim != null) {
-					distAnim.SetBool("Run", true);	
+				Animator animator = GetComponentInChildren<Animator> ();
+				if (animator != null) {
+					animator.SetBool("Run", true);	
 				}
 				PlayStepAudio();
 				StartCoroutine(StopRunning());
@@ -257,9 +257,9 @@ public class PlayerMovement : MonoBehaviour {
 				RotateChar(moveDown);
 				movingDown = true;
 				
-				Animator distAnim = GetComponentInChildren<Animator> ();
-				if (distAnim != null) {
-					distAnim.SetBool("Run", true);	
+				Animator animator = GetComponentInChildren<Animator> ();
+				if (animator != null) {
+					animator.SetBool("Run", true);	
 				}
 				PlayStepAudio();
 				StartCoroutine(StopRunning());
@@ -270,9 +270,9 @@ public class PlayerMovement : MonoBehaviour {
 				RotateChar(moveLeft);
 				movingLeft = true;
 				
-				Animator distAnim = GetComponentInChildren<Animator> ();
-				if (distAnim != null) {
-					distAnim.SetBool("Run", true);	
+				Animator animator = GetComponentInChildren<Animator> ();
+				if (animator != null) {
+					animator.SetBool("Run", true);	
 				}
 				PlayStepAudio();
 				StartCoroutine(StopRunning());
@@ -283,9 +283,9 @@ public class PlayerMovement : MonoBehaviour {
 				RotateChar(moveRight);
 				movingRight = true;
 				
-				Animator distAnim = GetComponentInChildren<Animator> ();
-				if (distAnim != null) {
-					distAnim.SetBool("Run", true);	
+				Animator animator = GetComponentInChildren<Animator> ();
+				if (animator != null) {
+					animator.SetBool("Run", true);	
 				}
 				PlayStepAudio();
 				StartCoroutine(StopRunning());
@@ -317,18 +317,18 @@ public class PlayerMovement : MonoBehaviour {
 	{
 		// The killer scores against this player before the death plays out.
 		sceneManager.GetComponent<GameManager>().UpdateScore(killer, Player);
-		Animator distAnim = GetComponentInChildren<Animator> ();
-		if (distAnim != null) {
-			distAnim.SetBool("Dead", true);
+		Animator animator = GetComponentInChildren<Animator> ();
+		if (animator != null) {
+			animator.SetBool("Dead", true);
 		}
 		Die();
 	}
 	public void DieByFall() 
 	{
 		sceneManager.GetComponent<GameManager>().LosePoint(Player);
-		Animator distAnim = GetComponentInChildren<Animator> ();
-		if (distAnim != null) {
-			distAnim.SetBool("Fall", true);
+		Animator animator = GetComponentInChildren<Animator> ();
+		if (animator != null) {
+			animator.SetBool("Fall", true);
 		}
 		Die();
 	}
@@ -359,9 +359,9 @@ public class PlayerMovement : MonoBehaviour {
 	
 	IEnumerator StopGonging() {
 		yield return new WaitForSeconds(0.5f);
-		Animator distAnim = GetComponentInChildren<Animator> ();
-		if (distAnim != null) {
-			distAnim.SetBool("Gong", false);	
+		Animator animator = GetComponentInChildren<Animator> ();
+		if (animator != null) {
+			animator.SetBool("Gong", false);	
 		}
 		Model.SetActive(false);
 	}
@@ -379,9 +379,9 @@ public class PlayerMovement : MonoBehaviour {
 				if(other.GetComponent<GongTile>().TriggerWave(Player)) {
 					Model.SetActive(true);
 					other.gameObject.GetComponent<AudioSource>().Play();
-					Animator distAnim = GetComponentInChildren<Animator> ();
-					if (distAnim != null) {
-						distAnim.SetBool("Gong", true);	
+					Animator animator = GetComponentInChildren<Animator> ();
+					if (animator != null) {
+						animator.SetBool("Gong", true);	
 					}
 					StartCoroutine(StopGonging());
 				}
