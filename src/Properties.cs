@@ -1,10 +1,10 @@
 using UnityEngine;
 
+/// <summary>
+/// Shared state for every script in the scene.
+/// </summary>
 public class Properties {
 
-	/// <summary>
-	/// Shared state for every script in the scene.
-	/// </summary>
 	public static int playerNumber = 2;
 	/// <summary>
 	/// Input and reveals only take effect while this is true.
